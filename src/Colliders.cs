@@ -1,0 +1,128 @@
+using UnityEngine;
+using System.Collections;
+using System.Xml.Serialization;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+public class Colliders : MonoBehaviour {
+	public string Lane1 , Lane2;
+	public string TrigrLane;
+	/// <summary>
+	/// Static, so every zone shares one flag, and OnTriggerExit reads whatever the most recent
+	/// OnTriggerEnter of any zone left in it.
+	/// </summary>
+	static bool LaneSwitch;
+
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+
+
+	void OnTriggerEnter(Collider col)
+	{
+		if (col.gameObject.tag == "Player" )
+		{
+			TrigrLane = gameObject.name;
+			if (TrigrLane == Lane1)
+			{
+				// The indicator state is compared by its name as text, so "Left" and "Right" must
+				// match the enum names exactly.
+				string _Side = (col.gameObject.GetComponent<RCC_CarControllerV3> ().indicatorsOn).ToString ();
+				if (_Side == "Left")
+				{
+					LaneSwitch = true;
+
+				}
+				else
+					LaneSwitch = false;
+			}
+
+			else if (TrigrLane == Lane2)
+			{
+				string _Side = (col.gameObject.GetComponent<RCC_CarControllerV3> ().indicatorsOn).ToString ();
+				if (_Side == "Right")
+				{
+					LaneSwitch = true;
+
+				}
+				else
+					LaneSwitch = false;
+			}
+			else if (TrigrLane == "Lane 3")
+			{
+				// Hides the currently shown popup first, so only one feedback window is visible.
+				Enabled enabledObject = FindObjectOfType<Enabled>();
+				if ((bool)enabledObject)
+				{
+					enabledObject.gameObject.SetActive(false);
+						
+				}
+				Popwindows.instance.Illegal.SetActive(true);
+				Popwindows.instance.mistakes++;
+			}
+
+		}
+	}
+
+
+	// Once Player Exit Collider
+	void OnTriggerExit(Collider col)
+	{
+		if (col.gameObject.tag == "Player" )
+		{
+			if (LaneSwitch)
+			{
+				Enabled enabledObject = FindObjectOfType<Enabled>();
+				if ((bool)enabledObject)
+				{
+					enabledObject.gameObject.SetActive(false);
+						
+				}
+				Popwindows.instance.correctIndi.SetActive(true);
+				Popwindows.instance.Bouns++;
+
+			}
+
+
+			// Every exit scores exactly once, as either a bonus or a mistake.
+			if (!LaneSwitch)
+			{ 
+				Enabled enabledObject = FindObjectOfType<Enabled>();
+				if ((bool)enabledObject)
+				{
+					enabledObject.gameObject.SetActive(false);
+						
+				}
+				Popwindows.instance.NoIndi.SetActive(true);
+				Popwindows.instance.mistakes++;
+			}
+		}
+
+
+	}
+
+
+	// If Player Collision stay
+	void OnTriggerStay(Collider col)
+	{
+		if (col.gameObject.tag == "Player")
+		{
+		}
+
+
+	}
+
+
+	IEnumerator wait()
+	{
+		yield return new WaitForSeconds(4.0f);
+	}
+
+}
