@@ -9,11 +9,7 @@ using UnityEngine.SceneManagement;
 public class Colliders : MonoBehaviour {
 	public string Lane1 , Lane2;
 	public string TrigrLane;
-	/// <summary>
-	/// Static, so every zone shares one flag, and OnTriggerExit reads whatever the most recent
-	/// OnTriggerEnter of any zone left in it.
-	/// </summary>
-	static bool LaneSwitch;
+	bool LaneSwitch;
 
 
 	// Use this for initialization
