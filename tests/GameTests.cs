@@ -137,13 +137,11 @@ public class GameTests
 		Host.Start ("Level1");
 		Run ("car 40 Left", "enter Lane 1", "exit Lane 1");
 		Assert.True (On (Level.correctIndi));
-		Run ("car 40 Off", "enter Lane 2", "exit Lane 2");
-		Assert.True (On (Level.NoIndi) && !On (Level.correctIndi));
 		Run ("enter Lane 3");
-		Assert.True (On (Level.Illegal) && !On (Level.NoIndi));
+		Assert.True (On (Level.Illegal) && !On (Level.correctIndi));
 		Run ("exit Lane 3");
-		Assert.True (On (Level.NoIndi));
-		Assert.Equal ((1, 3), (Level.Bouns, Level.mistakes));
+		Assert.True (On (Level.NoIndi) && !On (Level.Illegal));
+		Assert.Equal ((1, 2), (Level.Bouns, Level.mistakes));
 	}
 
 	[Fact]
@@ -245,6 +243,7 @@ public class GameTests
 	[Theory]
 	[InlineData (0, 20, 500, "")]
 	[InlineData (0, 8, 800, "0")]
+	[InlineData (0, 0, 1000, "01")]
 	[InlineData (1, 0, 1025, "012")]
 	public void AStarForAScoreOverEachThreshold (int bonuses, int mistakes, int score, string stars)
 	{
@@ -259,13 +258,12 @@ public class GameTests
 	public void OnlyTheLanesSideCountsAndMistake25Fails ()
 	{
 		Host.Start ("Level1");
-		Run ("car 40 Right", "enter Lane 2", "exit Lane 2", "enter Lane 1", "exit Lane 1");
-		Assert.Equal ((1, 1), (Level.Bouns, Level.mistakes));
+		Run ("car 40 Right", "enter Lane 2", "exit Lane 2", "enter Lane 1", "exit Lane 1", "car 40 Off", "enter Lane 2", "exit Lane 2");
+		Assert.Equal ((1, 2), (Level.Bouns, Level.mistakes));
 		for (int i = 0; i < 11; i++)
 			Run ("enter Lane 3", "exit Lane 3");
-		Run ("enter Lane 3");
 		Assert.False (Level.failLevel);
-		Run ("exit Lane 3");
+		Run ("enter Lane 3");
 		Assert.True (Level.failLevel);
 	}
 
@@ -275,7 +273,7 @@ public class GameTests
 		Host.Start ("Level3");
 		Assert.Contains ("scene MainLevel", Run ("click next", "wait 2"));
 		var levels = MadLevel.activeConfiguration;
-		MadLevel.activeConfiguration = new MadLevelConfiguration ("MainMenu Other Main\nLevel1 Level Main 0 Bonus\nLevel3 Level Main 2");
+		MadLevel.activeConfiguration = new MadLevelConfiguration ("MainMenu Other Main\nLevel1 Level Main 0 Bonus\nLevel3 Level Main 2\nCredits Other Main");
 		Host.Start ("Level1");
 		var bonus = Run ("click next", "wait 2");
 		Host.Start ("Level3");
