@@ -170,8 +170,11 @@ public static class Host
 		if (popups.Contains (name))
 			g.AddComponent (typeof (Enabled));
 		if (name.StartsWith ("players"))
-			foreach (var car in new[] { typeof (RCC_CarControllerV3), typeof (Rigidbody), typeof (Collider) })
-				g.AddComponent (car).gameObject.tag = "Player";
+		{
+			g.tag = "Player";
+			foreach (var part in new[] { typeof (RCC_CarControllerV3), typeof (Rigidbody), typeof (Collider) })
+				g.AddComponent (part);
+		}
 		g.SetActive (!popups.Contains (name) && name != "fadeIn" && !name.StartsWith ("stars"));
 		return type == typeof (GameObject) ? g : g.AddComponent (type);
 	}
