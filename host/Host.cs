@@ -1,5 +1,6 @@
 // The host plays Unity's part: it builds the scenes as the editor would, runs the frames and the commands of README.md.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -61,8 +62,7 @@ public static class Host
 		switch (word[0])
 		{
 		case "click":
-			var script = Object.scene.Where (g => g.activeSelf).SelectMany (g => g.components)
-				.FirstOrDefault (c => c.GetType ().GetMethod (word[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly) != null)
+			var script = Object.active.FirstOrDefault (c => c.GetType ().GetMethod (word[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly) != null)
 				?? throw new ArgumentException ("no script of this scene has " + word[1]);
 			var method = script.GetType ().GetMethod (word[1]);
 			method.Invoke (script, method.GetParameters ().Length > 0 ? new object[] { word.ElementAtOrDefault (2) } : null);
@@ -98,16 +98,16 @@ public static class Host
 	{
 		Time.deltaTime = 0.1f * Time.timeScale;
 		Time.now += Time.deltaTime;
-		Call ("Update", true);
+		Call ("Update", Object.active);
 		MonoBehaviour.Resume ();
 		Input.tapped = KeyCode.None;
 		if (SceneManager.next != null)
 			Load (SceneManager.next);
 	}
 
-	static void Call (string method, bool activeOnly)
+	static void Call (string method, IEnumerable<Component> scripts)
 	{
-		foreach (var c in Object.scene.Where (g => g.activeSelf || !activeOnly).SelectMany (g => g.components).ToList ())
+		foreach (var c in scripts.ToList ())
 			c.GetType ().GetMethod (method, Any)?.Invoke (c, null);
 	}
 
@@ -136,8 +136,9 @@ public static class Host
 				zone.Lane2 = "Lane 2";
 			}
 		}
-		Call ("Awake", false);
-		Call ("Start", false);
+		var scripts = Object.scene.SelectMany (g => g.components);
+		Call ("Awake", scripts);
+		Call ("Start", scripts);
 	}
 
 	// A script with an object for each of its public fields that the editor would have set.

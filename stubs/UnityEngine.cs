@@ -23,7 +23,8 @@ namespace UnityEngine
 		public static bool operator != (Object a, Object b) => !(a == b);
 		public static implicit operator bool (Object o) => Alive (o);
 
-		public static Object FindObjectOfType (Type type) => scene.Where (g => g.activeSelf).SelectMany (g => g.components).FirstOrDefault (type.IsInstanceOfType);
+		internal static IEnumerable<Component> active => scene.Where (g => g.activeSelf).SelectMany (g => g.components);
+		public static Object FindObjectOfType (Type type) => active.FirstOrDefault (type.IsInstanceOfType);
 		public static T FindObjectOfType<T> () where T : Object => (T)FindObjectOfType (typeof (T));
 	}
 
