@@ -68,7 +68,8 @@ public static class Host
 			method.Invoke (script, method.GetParameters ().Length > 0 ? new object[] { word.ElementAtOrDefault (2) } : null);
 			break;
 		case "key":
-			Input.tapped = Enum.Parse<KeyCode> (rest);
+			Input.held = Enum.Parse<KeyCode> (rest);
+			frames = 2;
 			break;
 		case "wait":
 			frames = (int)Math.Round (double.Parse (rest) * 10);
@@ -100,7 +101,7 @@ public static class Host
 		Time.now += Time.deltaTime;
 		Call ("Update", Object.active);
 		MonoBehaviour.Resume ();
-		Input.tapped = KeyCode.None;
+		(Input.released, Input.held) = (Input.held, KeyCode.None);
 		if (SceneManager.next != null)
 			Load (SceneManager.next);
 	}

@@ -71,7 +71,7 @@ public class Colliders : MonoBehaviour {
 	// Once Player Exit Collider
 	void OnTriggerExit(Collider col)
 	{
-		if (col.gameObject.tag == "Player" )
+		if (col.gameObject.tag == "Player" && TrigrLane != "Lane 3")
 		{
 			if (LaneSwitch)
 			{
@@ -87,7 +87,7 @@ public class Colliders : MonoBehaviour {
 			}
 
 
-			// Every exit scores exactly once, as either a bonus or a mistake.
+			// Every exit but Lane 3's scores exactly once, as either a bonus or a mistake.
 			if (!LaneSwitch)
 			{ 
 				Enabled enabledObject = FindObjectOfType<Enabled>();

@@ -72,7 +72,7 @@ public class MainMenu : MonoBehaviour
 
 	void Update () 
 	{
-		if(Input.GetKey(KeyCode.Escape) && Input.GetKeyUp(KeyCode.Escape))
+		if(Input.GetKeyUp(KeyCode.Escape))
 		{
 			ExitWindow ();
 		}

@@ -15,7 +15,6 @@ public class readTxtURL : MonoBehaviour {
 	public GameObject iconTex;
 
 	public void Start(){
-		StartCoroutine (rndCheck());
 		StartCoroutine (Check ());
 	}
 
@@ -58,12 +57,15 @@ public class readTxtURL : MonoBehaviour {
 	}
 
 	IEnumerator Check(){
+		yield return StartCoroutine (rndCheck());
 		WWW w=new WWW("http://www.studio.example/Ads/titles.txt");
 		yield return w;
 		if (w.isDone)
 		{
 			if (w.error != null) {
 				Debug.Log ("Error .. " + w.error);
+				btnObject.SetActive(false);
+				btnObject1.SetActive(false);
 			} else {
 				string[] linesInFile = w.text.Split ('^');
 				foreach(string line in linesInFile){

@@ -1,6 +1,5 @@
 // A stand-in for the Unity engine: only the members that the game's scripts call, so that they run on .NET.
 using System;
-using System.Buffers.Binary;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,15 +55,20 @@ namespace UnityEngine
 	{
 		internal static List<(IEnumerator routine, Func<bool> due)> routines = new List<(IEnumerator, Func<bool>)> ();
 
-		public void StartCoroutine (string method) => StartCoroutine ((IEnumerator)GetType ().GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke (this, null));
-		public void StartCoroutine (IEnumerator routine) => Step (routine);
+		public IEnumerator StartCoroutine (string method) => StartCoroutine ((IEnumerator)GetType ().GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke (this, null));
+		// Yielded, it waits until the routine has run to its end.
+		public IEnumerator StartCoroutine (IEnumerator routine)
+		{
+			Step (routine);
+			return routine;
+		}
 		static void Step (IEnumerator routine)
 		{
 			if (!routine.MoveNext ())
 				return;
 			var wait = routine.Current;
 			double at = Time.now + ((wait as WaitForSeconds)?.seconds ?? 0);
-			routines.Add ((routine, () => Time.now >= at && ((wait as WWW)?.isDone ?? true)));
+			routines.Add ((routine, () => Time.now >= at && ((wait as WWW)?.isDone ?? true) && !routines.Any (r => r.routine == wait)));
 		}
 		internal static void Resume ()
 		{
@@ -120,12 +124,12 @@ namespace UnityEngine
 	}
 
 	public enum KeyCode { None, Escape }
-	// A tap is held and let go in one frame, as Android's back key is.
+	// As in Unity, a key is up in the frame it is let go, and then no longer held.
 	public static class Input
 	{
-		internal static KeyCode tapped;
-		public static bool GetKey (KeyCode key) => key == tapped;
-		public static bool GetKeyUp (KeyCode key) => key == tapped;
+		internal static KeyCode held, released;
+		public static bool GetKey (KeyCode key) => key == held;
+		public static bool GetKeyUp (KeyCode key) => key == released;
 	}
 
 	public static class AudioListener { public static float volume = 1; }
@@ -183,9 +187,7 @@ namespace UnityEngine
 			}
 			text = Encoding.UTF8.GetString (got);
 			bytesDownloaded = got.Length;
-			// A PNG's width and height stand at bytes 16 and 20.
-			int Size (int at) => got.Length >= 24 ? BinaryPrimitives.ReadInt32BigEndian (got.AsSpan (at)) : 0;
-			texture = new Texture2D { name = url, width = Size (16), height = Size (20) };
+			texture = new Texture2D { name = url };
 			isDone = true;
 		}
 	}

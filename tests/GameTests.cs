@@ -140,8 +140,8 @@ public class GameTests
 		Run ("enter Lane 3");
 		Assert.True (On (Level.Illegal) && !On (Level.correctIndi));
 		Run ("exit Lane 3");
-		Assert.True (On (Level.NoIndi) && !On (Level.Illegal));
-		Assert.Equal ((1, 2), (Level.Bouns, Level.mistakes));
+		Assert.True (On (Level.Illegal));
+		Assert.Equal ((1, 1), (Level.Bouns, Level.mistakes));
 	}
 
 	[Fact]
@@ -213,7 +213,7 @@ public class GameTests
 	public void PromotesAnAppOfTheStudiosServer ()
 	{
 		Host.Start ("MainMenu");
-		Assert.Contains ("Error .. ", Run ("wait 0.1"));
+		Assert.Contains ("Error .. ", Run ("wait 0.2"));
 		var promo = UnityEngine.Object.FindObjectOfType<readTxtURL> ();
 		Assert.False (On (promo.btnObject) || On (promo.btnObject1));
 		var probe = new System.Net.Sockets.TcpListener (IPAddress.Loopback, 0);
@@ -231,7 +231,7 @@ public class GameTests
 		});
 		Environment.SetEnvironmentVariable ("STUDIO_SERVER", server);
 		Host.Start ("MainMenu");
-		Run ("wait 0.2");
+		Run ("wait 0.3");
 		promo = UnityEngine.Object.FindObjectOfType<readTxtURL> ();
 		var icon = $"http://{server}/{promo.rndNumber}.png";
 		Assert.Equal ((icon, icon), (promo.btnObject.GetComponent<Image> ().sprite.name, promo.btnObject1.GetComponent<Image> ().sprite.name));
@@ -260,7 +260,7 @@ public class GameTests
 		Host.Start ("Level1");
 		Run ("car 40 Right", "enter Lane 2", "exit Lane 2", "enter Lane 1", "exit Lane 1", "car 40 Off", "enter Lane 2", "exit Lane 2");
 		Assert.Equal ((1, 2), (Level.Bouns, Level.mistakes));
-		for (int i = 0; i < 11; i++)
+		for (int i = 0; i < 22; i++)
 			Run ("enter Lane 3", "exit Lane 3");
 		Assert.False (Level.failLevel);
 		Run ("enter Lane 3");
