@@ -30,8 +30,8 @@ public class Colliders : MonoBehaviour {
 			{
 				// The indicator state is compared by its name as text, so "Left" and "Right" must
 				// match the enum names exactly.
-				string _Side = (col.gameObject.GetComponent<RCC_CarControllerV3> ().indicatorsOn).ToString ();
-				if (_Side == "Left")
+				string side = col.gameObject.GetComponent<RCC_CarControllerV3> ().indicatorsOn.ToString ();
+				if (side == "Left")
 				{
 					LaneSwitch = true;
 
@@ -42,8 +42,8 @@ public class Colliders : MonoBehaviour {
 
 			else if (TrigrLane == Lane2)
 			{
-				string _Side = (col.gameObject.GetComponent<RCC_CarControllerV3> ().indicatorsOn).ToString ();
-				if (_Side == "Right")
+				string side = col.gameObject.GetComponent<RCC_CarControllerV3> ().indicatorsOn.ToString ();
+				if (side == "Right")
 				{
 					LaneSwitch = true;
 
@@ -55,7 +55,7 @@ public class Colliders : MonoBehaviour {
 			{
 				// Hides the currently shown popup first, so only one feedback window is visible.
 				Enabled enabledObject = FindObjectOfType<Enabled>();
-				if ((bool)enabledObject)
+				if (enabledObject)
 				{
 					enabledObject.gameObject.SetActive(false);
 						
@@ -76,7 +76,7 @@ public class Colliders : MonoBehaviour {
 			if (LaneSwitch)
 			{
 				Enabled enabledObject = FindObjectOfType<Enabled>();
-				if ((bool)enabledObject)
+				if (enabledObject)
 				{
 					enabledObject.gameObject.SetActive(false);
 						
@@ -91,7 +91,7 @@ public class Colliders : MonoBehaviour {
 			if (!LaneSwitch)
 			{ 
 				Enabled enabledObject = FindObjectOfType<Enabled>();
-				if ((bool)enabledObject)
+				if (enabledObject)
 				{
 					enabledObject.gameObject.SetActive(false);
 						
