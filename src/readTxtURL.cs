@@ -28,12 +28,11 @@ public class readTxtURL : MonoBehaviour {
 	}
 
 	IEnumerator LoadImage(string iconURL){
-		WWW iconW=new WWW(string.Empty+iconURL);
+		WWW iconW=new WWW(iconURL);
 		yield return iconW;
 
 		if (iconW.isDone) {
-			Sprite iconSprite = new Sprite ();
-			iconSprite = Sprite.Create (iconW.texture, new Rect (0, 0, iconW.texture.width, iconW.texture.height), new Vector2 (50, 50));
+			Sprite iconSprite = Sprite.Create (iconW.texture, new Rect (0, 0, iconW.texture.width, iconW.texture.height), new Vector2 (50, 50));
 			btnObject.GetComponent<Image> ().sprite = iconSprite;
 			btnObject1.GetComponent<Image> ().sprite = iconSprite;
 
@@ -48,7 +47,7 @@ public class readTxtURL : MonoBehaviour {
 		yield return r;
 		if (r.isDone && r.bytesDownloaded > 0) {
 			rnd = int.Parse (r.text);
-			rndNumber = (int)UnityEngine.Random.Range (0, rnd);
+			rndNumber = UnityEngine.Random.Range (0, rnd);
 
 		} else {
 			btnObject.SetActive(false);
