@@ -152,10 +152,10 @@ public class Popwindows : MonoBehaviour
 	}
 	public void ConvertTimer()
 	{
-		string seconds = Mathf.Floor(myTimer/60).ToString("00");
-		string subSeconds = Mathf.Floor(myTimer % 60).ToString("00");
+		string minutes = Mathf.Floor(myTimer/60).ToString("00");
+		string seconds = Mathf.Floor(myTimer % 60).ToString("00");
 
-		timerTxt.text =  seconds + ":" + subSeconds;;
+		timerTxt.text =  minutes + ":" + seconds;
 	}
 	public void LevelFail()
 	{
