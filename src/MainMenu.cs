@@ -25,7 +25,6 @@ public class MainMenu : MonoBehaviour
 		Settings.SetActive (false);
 		Exit.SetActive (false);
 		Rate.SetActive (false);
-		Rate.SetActive (false);
 
 		if (instance == null) 
 		{
