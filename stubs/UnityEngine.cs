@@ -128,7 +128,6 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static KeyCode held, released;
-		public static bool GetKey (KeyCode key) => key == held;
 		public static bool GetKeyUp (KeyCode key) => key == released;
 	}
 
