@@ -68,8 +68,7 @@ public static class Host
 			method.Invoke (script, method.GetParameters ().Length > 0 ? new object[] { word.ElementAtOrDefault (2) } : null);
 			break;
 		case "key":
-			Input.held = Enum.Parse<KeyCode> (rest);
-			frames = 2;
+			Input.released = Enum.Parse<KeyCode> (rest);
 			break;
 		case "wait":
 			frames = (int)Math.Round (double.Parse (rest) * 10);
@@ -101,7 +100,7 @@ public static class Host
 		Time.now += Time.deltaTime;
 		Call ("Update", Object.active);
 		MonoBehaviour.Resume ();
-		(Input.released, Input.held) = (Input.held, KeyCode.None);
+		Input.released = KeyCode.None;
 		if (SceneManager.next != null)
 			Load (SceneManager.next);
 	}

@@ -124,10 +124,10 @@ namespace UnityEngine
 	}
 
 	public enum KeyCode { None, Escape }
-	// As in Unity, a key is up in the frame it is let go, and then no longer held.
+	// As in Unity, a key is up in the one frame where it is let go.
 	public static class Input
 	{
-		internal static KeyCode held, released;
+		internal static KeyCode released;
 		public static bool GetKeyUp (KeyCode key) => key == released;
 	}
 
